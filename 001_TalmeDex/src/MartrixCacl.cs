@@ -584,8 +584,8 @@ namespace TalmeDex
                     }
                     if (b >= 0 && k == b * 2)
                     {
-                        A2[i, b * 2] = (Xc - Xa) / Math.Sqrt(Math.Pow(Xb - Xa, 2) + Math.Pow(Yb - Ya, 2)) - 0.5 * ((Xc - Xa) * (Xb - Xa) + (Yc - Ya) * (Yb - Ya)) / Math.Pow(Math.Pow(Xb - Xa, 2) + Math.Pow(Yb - Ya, 2), 1.5) * (-2 * Yb + 2 * Ya);
-                        A2[i, b * 2 + 1] = (Yc - Ya) / Math.Sqrt(Math.Pow(Xb - Xa, 2) + Math.Pow(Yb - Ya, 2)) - 0.5 * ((Xc - Xa) * (Xb - Xa) + (Yc - Ya) * (Yb - Ya)) / Math.Pow(Math.Pow(Xb - Xa, 2) + Math.Pow(Yb - Ya, 2), 1.5) * (-2 * Yb + 2 * Ya);
+                        A2[i, b * 2] = (Xc - Xa) / Math.Sqrt(Math.Pow(Xb - Xa, 2) + Math.Pow(Yb - Ya, 2)) - 0.5 * ((Xc - Xa) * (Xb - Xa) + (Yc - Ya) * (Yb - Ya)) / Math.Pow(Math.Pow(Xb - Xa, 2) + Math.Pow(Yb - Ya, 2), 1.5) * (2 * Xb - 2 * Xa);
+                        A2[i, b * 2 + 1] = (Yc - Ya) / Math.Sqrt(Math.Pow(Xb - Xa, 2) + Math.Pow(Yb - Ya, 2)) - 0.5 * ((Xc - Xa) * (Xb - Xa) + (Yc - Ya) * (Yb - Ya)) / Math.Pow(Math.Pow(Xb - Xa, 2) + Math.Pow(Yb - Ya, 2), 1.5) * (2 * Yb - 2 * Ya);
 
                         A3[i, b * 2] = (Yc - Ya) / Math.Sqrt(Math.Pow(Xb - Xa, 2) + Math.Pow(Yb - Ya, 2)) - 0.5 * ((Xb - Xa) * (Yc - Ya) - (Yb - Ya) * (Xc - Xa)) / Math.Pow(Math.Pow(Xb - Xa, 2) + Math.Pow(Yb - Ya, 2), 1.5) * (2 * Xb - 2 * Xa);
                         A3[i, b * 2 + 1] = (-Xc + Xa) / Math.Sqrt(Math.Pow(Xb - Xa, 2) + Math.Pow(Yb - Ya, 2)) - 0.5 * ((Xb - Xa) * (Yc - Ya) - (Yb - Ya) * (Xc - Xa)) / Math.Pow(Math.Pow(Xb - Xa, 2) + Math.Pow(Yb - Ya, 2), 1.5) * (2 * Yb - 2 * Ya);
