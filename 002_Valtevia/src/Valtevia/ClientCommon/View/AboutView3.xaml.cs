@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Windows;
+using System.Windows.Interop;
 
 namespace Valtevia.ClientCommon.View
 {
@@ -14,6 +15,11 @@ namespace Valtevia.ClientCommon.View
 		public AboutView3()
 		{
 			InitializeComponent();
+			SourceInitialized += (sender, e) =>
+			{
+				IntPtr handle = new WindowInteropHelper(this).Handle;
+				SetWindowLong(handle, GWL_STYLE, GetWindowLong(handle, GWL_STYLE) & ~WS_SYSMENU);
+			};
 		}
 
 		// Token: 0x06000040 RID: 64 RVA: 0x00002B64 File Offset: 0x00000D64
