@@ -17,6 +17,7 @@ namespace TalmeDex
          f2.ShowDialog();
          System.Diagnostics.Trace.WriteLine("End", "Lanrerex");
          System.Windows.Forms.Application.DoEvents();
+         f2.Dispose();
          return f2.argsOut;
       }
    }

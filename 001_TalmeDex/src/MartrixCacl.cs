@@ -37,7 +37,8 @@ namespace TalmeDex
             Trace.WriteLine("MartrixCaclMain - end create", "Lanrerex");
 
             MatrixCalculate(pBar);
-            retbuff = CreatOutputList();
+            if (Segma != null) // the adjustment has run
+                retbuff = CreatOutputList();
             return retbuff;
         }
 
@@ -652,14 +653,10 @@ namespace TalmeDex
                         if (a >= 0 && b >= 0 && c >= 0) break;
                     }
 
-                    if (a >= 0 && b >= 0 && c >= 0)
+                    if (a >= 0 && GetPointXY(preparePoint_ID, b, out Xb, out Yb) && GetPointXY(nextPoint_ID, c, out Xc, out Yc))
                     {
                         Xa = X_0[a * 2, 0];
                         Ya = X_0[(a * 2) + 1, 0];
-                        Xb = X_0[b * 2, 0];
-                        Yb = X_0[(b * 2) + 1, 0];
-                        Xc = X_0[c * 2, 0];
-                        Yc = X_0[(c * 2) + 1, 0];
 
                         nextPointX = listPARCELS[i].Direction * (Yb - Yc) / 2 + Calculate_dS_XA(Xa, Xc, Ya, Yc, currentPointR) + Calculate_dS_XB(Xb, Xa, Yb, Ya, preparePointR);
                         nextPointY = listPARCELS[i].Direction * (Xc - Xb) / 2 + Calculate_dS_YA(Xa, Xc, Ya, Yc, currentPointR) + Calculate_dS_YB(Xb, Xa, Yb, Ya, preparePointR);
@@ -721,6 +718,26 @@ namespace TalmeDex
             return result;
         }
 
+        // Coordinates of a parcel point: from X_0 at its index among the adjusted points, else from the fixed points.
+        private bool GetPointXY(string point_ID, int index, out double X, out double Y)
+        {
+            X = Y = 0;
+            if (index >= 0)
+            {
+                X = X_0[index * 2, 0];
+                Y = X_0[index * 2 + 1, 0];
+                return true;
+            }
+            for (int j = 0; j < listINDEX_POINT_NAMES.Count; j++)
+                if (listINDEX_POINT_NAMES[j].Point_ID == point_ID)
+                {
+                    X = listINDEX_POINT_NAMES[j].X;
+                    Y = listINDEX_POINT_NAMES[j].Y;
+                    return true;
+                }
+            return false;
+        }
+
         protected void ReCalculate_L4o_L4()
         {
             A4 = new double[listPARCELS.Count, X_0.Length];
@@ -764,13 +781,8 @@ namespace TalmeDex
                         if (a >= 0 && c >= 0) break;
                     }
 
-                    if (a >= 0 && c >= 0)
+                    if (GetPointXY(point_ID, a, out Xa, out Ya) && GetPointXY(nextPoint_ID, c, out Xb, out Yb))
                     {
-                        Xa = X_0[a * 2, 0];
-                        Ya = X_0[a * 2 + 1, 0];
-                        Xb = X_0[c * 2, 0];
-                        Yb = X_0[c * 2 + 1, 0];
-                        
                         itemX = itemX + Xa * Yb;
                         itemY = itemY + Ya * Xb;
                         if (radius != 0)
@@ -968,7 +980,7 @@ namespace TalmeDex
                     MessageBox.Show("Unfortunately it is impossible to run the adjustment process", "Adjustment error");
                 }
             }
-            if (iterationsCount >= iterationsNumber)
+            if (iterationsCount >= iterationsNumber && isRun)
                 MessageBox.Show("Current number of iterations: " + iterationsCount + "\n" +
                     "Maximum number of iterations: " + iterationsNumber + "\n\n" + 
                     "You have to run an adjustment process" +

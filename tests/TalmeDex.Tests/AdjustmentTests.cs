@@ -42,10 +42,13 @@ namespace TalmeDex.Tests
                 1.0, 1.0, 0.8, 0.002, 0.3, 0.005, (short)2, 1.0 } };
         }
 
-        /// <summary>The parcel P1..P4; a radius other than 0 makes its edge P1-P2 an arc.</summary>
-        static object[] Square(double legalArea, double drawnArea, double radius)
+        static readonly string[] Square = { "P1", "P2", "P3", "P4" };
+        static readonly string[] FixedCorner = { "F1", "P2", "P3", "P4" };
+
+        /// <summary>One parcel on the given points; a radius other than 0 makes its first edge an arc.</summary>
+        static object[] Parcel(string[] corners, double legalArea, double drawnArea, double radius)
         {
-            object[] vertices = Approximate.Select((p, i) => (object)new object[] { ((object[])p)[0], ((object[])p)[1], i == 0 ? radius : 0.0 }).ToArray();
+            object[] vertices = corners.Select((id, i) => (object)new object[] { id, id, i == 0 ? radius : 0.0 }).ToArray();
             return new object[] { new object[] { "G1", "G1", legalArea, drawnArea, (short)4, vertices } };
         }
 
@@ -62,28 +65,56 @@ namespace TalmeDex.Tests
                 buffer.Add(new TypedValue((int)(value is string ? LispDataType.Text : value is short ? LispDataType.Int16 : LispDataType.Real), value));
         }
 
+        /// <summary>Calls the Lisp function; returns the list that comes back and the messages shown.</summary>
+        static TypedValue[] Run(object[] offsets, object[] distances, object[] parcels, short iterations, out string messages)
+        {
+            ResultBuffer args = new ResultBuffer();
+            foreach (object list in new object[] { offsets, distances, Approximate, Fixed, Controls(iterations), parcels })
+                Add(args, list);
+            TextWriter standardError = Console.Error;
+            StringWriter shown = new StringWriter();
+            Console.SetError(shown);
+            try
+            {
+                return new Commands().hwList(args).AsArray();
+            }
+            finally
+            {
+                Console.SetError(standardError);
+                messages = shown.ToString();
+            }
+        }
+
         /// <summary>Runs the adjustment; returns each point's (Y, X) in list order.</summary>
         static double[][] Adjust(object[] parcels, short iterations = 20)
         {
-            ResultBuffer args = new ResultBuffer();
-            foreach (object list in new object[] { Offsets, Distances, Approximate, Fixed, Controls(iterations), parcels })
-                Add(args, list);
-            TypedValue[] result = new Commands().hwList(args).AsArray();
+            TypedValue[] result = Run(Offsets, Distances, parcels, iterations, out _);
             Assert.Equal(4 * 10, result.Length);
             return Enumerable.Range(0, 4).Select(i => new[] { (double)result[i * 10 + 2].Value, (double)result[i * 10 + 3].Value }).ToArray();
         }
 
-        /// <summary>The weighted sum of squared residuals of the distances and offsets.</summary>
-        static double WeightedSquares(double[][] points)
+        /// <summary>The (Y, X) of an adjusted point P1..P4 or a fixed point F1..F4.</summary>
+        static double[] At(double[][] points, string id)
         {
-            Func<string, double[]> at = id => id[0] == 'P' ? points[id[1] - '1']
-                : ((object[])Fixed[id[1] - '1']).Skip(2).Cast<double>().ToArray();
-            double sum = 0;
+            return id[0] == 'P' ? points[id[1] - '1'] : ((object[])Fixed[id[1] - '1']).Skip(2).Cast<double>().ToArray();
+        }
+
+        /// <summary>The weighted sum of squared residuals of the distances, the offsets and a parcel's area,
+        /// the area weighed as the smallest weight of the others (calc_option 2, one parcel).</summary>
+        static double WeightedSquares(double[][] points, string[] parcel = null, double legalArea = 0)
+        {
+            Func<string, double[]> at = id => At(points, id);
+            double sum = 0, smallestWeight = double.MaxValue;
+            Action<double, double> add = (residual, observed) =>
+            {
+                double weight = 1 / (Constant * Constant + Math.Pow(Relative * observed, 2));
+                smallestWeight = Math.Min(smallestWeight, weight);
+                sum += residual * residual * weight;
+            };
             foreach (object[] d in Distances)
             {
                 double[] a = at((string)d[0]), b = at((string)d[1]);
-                double v = (double)d[2] - Math.Sqrt(Math.Pow(b[0] - a[0], 2) + Math.Pow(b[1] - a[1], 2));
-                sum += v * v / (Constant * Constant + Math.Pow(Relative * (double)d[2], 2));
+                add((double)d[2] - Math.Sqrt(Math.Pow(b[0] - a[0], 2) + Math.Pow(b[1] - a[1], 2)), (double)d[2]);
             }
             foreach (object[] o in Offsets)
             {
@@ -91,9 +122,11 @@ namespace TalmeDex.Tests
                 double length = Math.Sqrt(Math.Pow(b[0] - a[0], 2) + Math.Pow(b[1] - a[1], 2));
                 double along = ((m[1] - a[1]) * (b[1] - a[1]) + (m[0] - a[0]) * (b[0] - a[0])) / length;
                 double across = ((b[1] - a[1]) * (m[0] - a[0]) - (b[0] - a[0]) * (m[1] - a[1])) / length;
-                sum += Math.Pow((double)o[3] - along, 2) / (Constant * Constant + Math.Pow(Relative * (double)o[3], 2));
-                sum += Math.Pow((double)o[4] - across, 2) / (Constant * Constant + Math.Pow(Relative * (double)o[4], 2));
+                add((double)o[3] - along, (double)o[3]);
+                add((double)o[4] - across, (double)o[4]);
             }
+            if (parcel != null)
+                sum += Math.Pow(legalArea - Area(parcel.Select(at).ToArray(), 0), 2) * smallestWeight;
             return sum;
         }
 
@@ -111,17 +144,22 @@ namespace TalmeDex.Tests
             return Math.Abs(twice) / 2 + segment;
         }
 
-        [Fact]
-        public void AdjustedCoordinatesSitAtTheWeightedLeastSquaresMinimum()
+        // The second case: a parcel with a fixed corner, whose edges and neighbours' derivatives count too.
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AdjustedCoordinatesSitAtTheWeightedLeastSquaresMinimum(bool withFixedCornerParcel)
         {
-            double[][] points = Adjust(new object[0]);
-            double minimum = WeightedSquares(points);
+            string[] parcel = withFixedCornerParcel ? FixedCorner : null;
+            double[][] points = Adjust(withFixedCornerParcel ? Parcel(FixedCorner, 2810.0, 2800.5, 0) : new object[0]);
+            Func<double> weightedSquares = () => WeightedSquares(points, parcel, 2810.0);
+            double minimum = weightedSquares();
             foreach (double[] point in points)
                 for (int k = 0; k < 2; k++)
                     foreach (double nudge in new[] { -0.0001, 0.0001 })
                     {
                         point[k] += nudge;
-                        Assert.True(WeightedSquares(points) >= minimum, "a nudge of " + nudge + " lowers the sum");
+                        Assert.True(weightedSquares() >= minimum, "a nudge of " + nudge + " lowers the sum");
                         point[k] -= nudge;
                     }
         }
@@ -132,25 +170,22 @@ namespace TalmeDex.Tests
         public void ParcelAreaMovesTowardItsLegalArea(double radius, double drawnArea, double legalArea)
         {
             double withoutParcel = Area(Adjust(new object[0]), radius);
-            double withParcel = Area(Adjust(Square(legalArea, drawnArea, radius)), radius);
+            double withParcel = Area(Adjust(Parcel(Square, legalArea, drawnArea, radius)), radius);
             Assert.InRange(withParcel, withoutParcel + 1, legalArea);
         }
 
         [Fact]
         public void TooFewIterationsAreReportedAndTheListStillComesBack()
         {
-            TextWriter standardError = Console.Error;
-            StringWriter messages = new StringWriter();
-            Console.SetError(messages);
-            try
-            {
-                Adjust(new object[0], 1);
-            }
-            finally
-            {
-                Console.SetError(standardError);
-            }
-            Assert.Contains("Maximum number of iterations: 1", messages.ToString());
+            Assert.Equal(4 * 10, Run(Offsets, Distances, new object[0], 1, out string messages).Length);
+            Assert.Contains("Maximum number of iterations: 1", messages);
+        }
+
+        [Fact]
+        public void FewerObservationsThanUnknownsAreReportedAndAnEmptyListComesBack()
+        {
+            Assert.Empty(Run(new object[0], Distances.Take(4).ToArray(), new object[0], 20, out string messages));
+            Assert.Contains("impossible to run the adjustment process", messages);
         }
     }
 }
