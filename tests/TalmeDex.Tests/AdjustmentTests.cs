@@ -150,9 +150,10 @@ namespace TalmeDex.Tests
         [InlineData(true)]
         public void AdjustedCoordinatesSitAtTheWeightedLeastSquaresMinimum(bool withFixedCornerParcel)
         {
+            const double legalArea = 2810.0;
             string[] parcel = withFixedCornerParcel ? FixedCorner : null;
-            double[][] points = Adjust(withFixedCornerParcel ? Parcel(FixedCorner, 2810.0, 2800.5, 0) : new object[0]);
-            Func<double> weightedSquares = () => WeightedSquares(points, parcel, 2810.0);
+            double[][] points = Adjust(withFixedCornerParcel ? Parcel(FixedCorner, legalArea, 2800.5, 0) : new object[0]);
+            Func<double> weightedSquares = () => WeightedSquares(points, parcel, legalArea);
             double minimum = weightedSquares();
             foreach (double[] point in points)
                 for (int k = 0; k < 2; k++)
