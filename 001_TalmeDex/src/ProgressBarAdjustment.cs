@@ -5,7 +5,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 namespace TalmeDex
 {
    /// <summary>
-   /// The progress dialog of the adjustment: once shown, it runs MartrixCacl on the Lisp
+   /// The progress dialog of the adjustment: once shown, it runs MatrixCalc on the Lisp
    /// arguments, keeps the result in argsOut and closes itself.
    /// </summary>
    public class ProgressBarAdjustment : Form
@@ -48,7 +48,7 @@ namespace TalmeDex
       protected override void OnShown(EventArgs e)
       {
          base.OnShown(e);
-         argsOut = new MartrixCacl().MartrixCaclMain(argsIn, this);
+         argsOut = new MatrixCalc().MatrixCalcMain(argsIn, this);
          Close();
       }
    }

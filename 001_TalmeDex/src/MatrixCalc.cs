@@ -13,9 +13,9 @@ using System.Threading; // time out, sleep
 
 namespace TalmeDex
 {
-    public class MartrixCacl
+    public class MatrixCalc
     {
-        public ResultBuffer MartrixCaclMain(ResultBuffer args, ProgressBarAdjustment pBar)
+        public ResultBuffer MatrixCalcMain(ResultBuffer args, ProgressBarAdjustment pBar)
         {
             listLB_RN = new List<structLb_RN>();
             listLB_DIST = new List<structLb_DIST>();
@@ -24,7 +24,7 @@ namespace TalmeDex
             listPARCELS = new List<listLb_PARCEL>(); // inicialisation
             ResultBuffer retbuff = new ResultBuffer();
 
-            Trace.WriteLine("MartrixCaclMain - create", "Lanrerex");
+            Trace.WriteLine("MatrixCalcMain - create", "Lanrerex");
             ReadLispParameters(args);
             CreateP1();
             CreateP2();
@@ -34,11 +34,11 @@ namespace TalmeDex
             CreateX_arrange();
             CreateX_0();
             CreateL4o_L4b_L4();
-            Trace.WriteLine("MartrixCaclMain - end create", "Lanrerex");
+            Trace.WriteLine("MatrixCalcMain - end create", "Lanrerex");
 
             MatrixCalculate(pBar);
             if (Segma != null) // the adjustment has run
-                retbuff = CreatOutputList();
+                retbuff = CreateOutputList();
             return retbuff;
         }
 
@@ -1146,7 +1146,7 @@ namespace TalmeDex
             MessageBox.Show(startMes_1 + stopMes_1 + deltaTime_1, "Working time");
         }
 
-        protected ResultBuffer CreatOutputList()
+        protected ResultBuffer CreateOutputList()
         {
             ResultBuffer args = new ResultBuffer();
             double dX;
