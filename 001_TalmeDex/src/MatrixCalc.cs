@@ -72,24 +72,24 @@ namespace TalmeDex
             structLb_DIST lb_DIST;
             structLb_POINT x_ArrageStruct, index_pointStruct;
             listLb_PARCEL list_PARCEL;
-            string point_ID;
+            string point_Name;
             string parcel_Point_ID;
 
             double radius;
-            bool flag1 = false;
+            bool inList = false;
             int countLB = 0;
             for (int i = 0; i < tvArr.Length; i++)
             {
-                if (tvArr[i].TypeCode==RTLB && !flag1) // первый открывающийся ={
+                if (tvArr[i].TypeCode==RTLB && !inList) // первый открывающийся ={
                 {
-                    flag1 = true;
+                    inList = true;
                 }
-                else if (tvArr[i].TypeCode == RTLE && flag1) //первый закрывающийся =}
+                else if (tvArr[i].TypeCode == RTLE && inList) //первый закрывающийся =}
                 {
-                    flag1 = false;
+                    inList = false;
                     countLB++;
                 }
-                else if (flag1)
+                else if (inList)
                 {
                     if (countLB == 0) // Список линий - расстояний и горизонтальных углов
                     {
@@ -204,13 +204,13 @@ namespace TalmeDex
                                 i++; // считываем <Point_ID>
                                 parcel_Point_ID = tvArr[i].Value.ToString();
                                 i++; // считываем <Point_Name>
-                                point_ID = tvArr[i].Value.ToString();
+                                point_Name = tvArr[i].Value.ToString();
                                 i++; // считываем <Radius>
                                 radius = (double)tvArr[i].Value;
                                 i++;
                                 i++;
 
-                                list_PARCEL.AddListParcel_Points(parcel_Point_ID, point_ID, radius);
+                                list_PARCEL.AddListParcel_Points(parcel_Point_ID, point_Name, radius);
                             }
                         }
                         listPARCELS.Add(list_PARCEL);
@@ -608,15 +608,15 @@ namespace TalmeDex
             A4 = new double[listPARCELS.Count, X_0.Length];
 
             string point_ID;
-            string preparePoint_ID;
+            string previousPoint_ID;
             string nextPoint_ID;
 
             double Xa = 0, Ya = 0;
             double Xb = 0, Yb = 0;
             double Xc = 0, Yc = 0;
-            double preparePointR;
-            double nextPointX = 0;
-            double nextPointY = 0;
+            double previousPointR;
+            double dS_X = 0;
+            double dS_Y = 0;
             double currentPointR;
 
             for (int i = 0; i < listPARCELS.Count; i++) // цикл по участкам
@@ -627,13 +627,13 @@ namespace TalmeDex
                     currentPointR = listPARCELS[i].Radius(j);
                     if (j - 1 < 0)
                     {
-                        preparePoint_ID = listPARCELS[i].Point_ID(listPARCELS[i].ListParcel_Points_Count - 1);
-                        preparePointR = listPARCELS[i].Radius(listPARCELS[i].ListParcel_Points_Count - 1);
+                        previousPoint_ID = listPARCELS[i].Point_ID(listPARCELS[i].ListParcel_Points_Count - 1);
+                        previousPointR = listPARCELS[i].Radius(listPARCELS[i].ListParcel_Points_Count - 1);
                     }
                     else
                     {
-                        preparePoint_ID = listPARCELS[i].Point_ID(j - 1);
-                        preparePointR = listPARCELS[i].Radius(j - 1);
+                        previousPoint_ID = listPARCELS[i].Point_ID(j - 1);
+                        previousPointR = listPARCELS[i].Radius(j - 1);
                     }
                     if (j + 1 >= listPARCELS[i].ListParcel_Points_Count)
                     {
@@ -648,21 +648,21 @@ namespace TalmeDex
                     for (int k = 0; k < X_arrange.Length; k++) // вычисленные точки
                     {
                         if (a < 0 && X_arrange[k] == point_ID) a = k;
-                        if (b < 0 && X_arrange[k] == preparePoint_ID) b = k;
+                        if (b < 0 && X_arrange[k] == previousPoint_ID) b = k;
                         if (c < 0 && X_arrange[k] == nextPoint_ID) c = k;
                         if (a >= 0 && b >= 0 && c >= 0) break;
                     }
 
-                    if (a >= 0 && GetPointXY(preparePoint_ID, b, out Xb, out Yb) && GetPointXY(nextPoint_ID, c, out Xc, out Yc))
+                    if (a >= 0 && GetPointXY(previousPoint_ID, b, out Xb, out Yb) && GetPointXY(nextPoint_ID, c, out Xc, out Yc))
                     {
                         Xa = X_0[a * 2, 0];
                         Ya = X_0[(a * 2) + 1, 0];
 
-                        nextPointX = listPARCELS[i].Direction * (Yb - Yc) / 2 + Calculate_dS_XA(Xa, Xc, Ya, Yc, currentPointR) + Calculate_dS_XB(Xb, Xa, Yb, Ya, preparePointR);
-                        nextPointY = listPARCELS[i].Direction * (Xc - Xb) / 2 + Calculate_dS_YA(Xa, Xc, Ya, Yc, currentPointR) + Calculate_dS_YB(Xb, Xa, Yb, Ya, preparePointR);
+                        dS_X = listPARCELS[i].Direction * (Yb - Yc) / 2 + Calculate_dS_XA(Xa, Xc, Ya, Yc, currentPointR) + Calculate_dS_XB(Xb, Xa, Yb, Ya, previousPointR);
+                        dS_Y = listPARCELS[i].Direction * (Xc - Xb) / 2 + Calculate_dS_YA(Xa, Xc, Ya, Yc, currentPointR) + Calculate_dS_YB(Xb, Xa, Yb, Ya, previousPointR);
 
-                        A4[i, a * 2] = nextPointX;
-                        A4[i, a * 2 + 1] = nextPointY;
+                        A4[i, a * 2] = dS_X;
+                        A4[i, a * 2 + 1] = dS_Y;
                     }
                 }
             }
@@ -995,7 +995,7 @@ namespace TalmeDex
                 matVtransP = matP.Multiply(matV);
                 matVtransPV = matVtrans.Multiply(matVtransP);
 
-                matSegma = 1.0 / (double)deg_of_fred * matVtransPV[0, 0] * matNinverse;
+                matSegma = 1.0 / deg_of_fred * matVtransPV[0, 0] * matNinverse;
                 
                 Segma = matSegma.CopyToArray();
             }
@@ -1110,7 +1110,7 @@ namespace TalmeDex
                 matVtransP = matP.Multiply(matV);
                 matVtransPV = matVtrans.Multiply(matVtransP);
 
-                matSegma = 1.0 / (double)deg_of_fred * matVtransPV[0, 0] * matNinverse;
+                matSegma = 1.0 / deg_of_fred * matVtransPV[0, 0] * matNinverse;
                 
                 Segma = matSegma.CopyToArray();
             }
@@ -1149,7 +1149,7 @@ namespace TalmeDex
         protected ResultBuffer CreateOutputList()
         {
             ResultBuffer args = new ResultBuffer();
-            double dX;
+            double Y;
             double X;
             double Segma_X;
             double Segma_Y;
@@ -1165,7 +1165,7 @@ namespace TalmeDex
                 Segma_X = Segma[row, row];
                 Segma_XY = Segma[row + 1, row];
                 row++;
-                dX = X_0[row, 0];
+                Y = X_0[row, 0];
                 Segma_Y = Segma[row, row];
 
 
@@ -1180,7 +1180,7 @@ namespace TalmeDex
                 args.Add(new TypedValue((int)LispDataType.ListBegin, -1)); // (
 
                 args.Add(new TypedValue((int)LispDataType.Text, listX_ARRAGE[i].Point_ID));
-                args.Add(new TypedValue((int)LispDataType.Real, dX));
+                args.Add(new TypedValue((int)LispDataType.Real, Y));
                 args.Add(new TypedValue((int)LispDataType.Real, X));
                 args.Add(new TypedValue((int)LispDataType.Real, A));
                 args.Add(new TypedValue((int)LispDataType.Real, B));
