@@ -3,7 +3,6 @@ using Valtevia.Utils.Model;
 
 namespace Valtevia.ClientCommon
 {
-	// Token: 0x02000004 RID: 4
 	public static class ShareAppData
 	{
 		/// <summary>
