@@ -12,13 +12,13 @@ namespace TalmeDex
       public ResultBuffer hwList(ResultBuffer args)
       {
          System.Diagnostics.Trace.WriteLine("Start", "Lanrerex");
-         ProgressBarAdjustment f2 = new ProgressBarAdjustment(args);
+         ProgressBarAdjustment progressDialog = new ProgressBarAdjustment(args);
          System.Windows.Forms.Application.DoEvents();
-         f2.ShowDialog();
+         progressDialog.ShowDialog();
          System.Diagnostics.Trace.WriteLine("End", "Lanrerex");
          System.Windows.Forms.Application.DoEvents();
-         f2.Dispose();
-         return f2.argsOut;
+         progressDialog.Dispose();
+         return progressDialog.argsOut;
       }
    }
 }
